@@ -1,0 +1,10 @@
+namespace LPWAsset
+{
+    [System.Flags]
+    public enum WaterMode
+    {
+        Simple,
+        Reflective,
+        Refractive
+    }
+}
