@@ -98,7 +98,7 @@ public class BallHolderController : MonoBehaviour
     {
         if (other.gameObject.CompareTag("DeadArea"))
         {
-            if (ClickObject.type == Type.VS)
+            if (ClickObject.type == ClickObject.GameType.VS)
             {
                 print("Dead");
 
@@ -357,7 +357,7 @@ public class BallHolderController : MonoBehaviour
     {
         yield return new WaitForSeconds(delayTime);
         // It waits until grounded, then stops if a ball is already held or the state is Title,
-        // SkinUI or SettingUI.
+        // SkinUI or SettingUI. Otherwise it rents a ball from the pool, held at snowBallHoldPos.
         yield return new WaitUntil(() => isStanding);
 
         if (heldBall != null)
@@ -379,6 +379,10 @@ public class BallHolderController : MonoBehaviour
         {
             yield break;
         }
+
+        heldBall = PoolManager.Instance.snowballPool.Rent();
+        heldBall.Size = size;
+        heldBall.HolderAnchor = snowBallHoldPos.transform;
     }
 
     private void ShootSnowBall()

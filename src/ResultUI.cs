@@ -72,7 +72,7 @@ public class ResultUI : MonoBehaviour
             transform.parent.GetComponent<ClickObject>().IsVideo();
             GameObject.Find("UI").transform.Find("IngameUI").GetComponent<InGameUI>().TimeCutDown = 120f;
             
-            if (ClickObject.type == ClickObject.ResultType.top)
+            if (ClickObject.type == ClickObject.GameType.VS)
             {
                 bool isKillCam = isKillCamMode;
                 UIforTop.SetActive(!isKillCam);
@@ -91,7 +91,7 @@ public class ResultUI : MonoBehaviour
             StartCoroutine(ShowButtonAnimation());
             StartCoroutine(CollectingStarsAnimation());
             ExpText.text = string.Format("+{0}", ScoreManager.Instance.currentExp);
-            if (ClickObject.type == ClickObject.ResultType.top)
+            if (ClickObject.type == ClickObject.GameType.VS)
             {
                 KillCount.text = string.Format("击杀 : {0}", ScoreManager.Instance.KillPerOneGame);
                 PlayerKillerName.text = player.lastBlowPlayer != null ? string.Format("击杀者: {0}", player.lastBlowPlayer.PlayerName) : string.Empty;
@@ -131,7 +131,7 @@ public class ResultUI : MonoBehaviour
                 item.Reset();
             }
 
-            if (ClickObject.type != ClickObject.ResultType.top)
+            if (ClickObject.type != ClickObject.GameType.VS)
             {
                 for (int i = 0 ; i < transform.parent.transform.Find("IngameUI").GetComponent<InGameUI>().playerRank.Count; i++)
                 {
@@ -146,7 +146,7 @@ public class ResultUI : MonoBehaviour
         // out.
         ScoreManager.Instance.OnAddPlayerName += player =>
         {
-            if (ClickObject.type == ClickObject.ResultType.top)
+            if (ClickObject.type == ClickObject.GameType.VS)
             {
                 SetComfirmedOrderData(player);
                 if (player.PlayerName ==
@@ -211,7 +211,7 @@ public class ResultUI : MonoBehaviour
         var playerOrder = orders[confirmedTopOrder];
         playerOrder.SetName(player.PlayerName);
         playerOrder.SetIcon(player.Rank);
-        if (ClickObject.type == ClickObject.ResultType.top)
+        if (ClickObject.type == ClickObject.GameType.VS)
         {
             playerOrder.SetExp(ScoreManager.CalcExp(player.killCount, confirmedTopOrder + 1));
         }

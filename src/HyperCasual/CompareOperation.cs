@@ -1,0 +1,12 @@
+namespace HyperCasual
+{
+    public enum CompareOperation
+    {
+        LessThan,
+        LessThanOrEqualTo,
+        EqualTo,
+        NotEqualTo,
+        GreaterThanOrEqualTo,
+        GreaterThan,
+    }
+}
