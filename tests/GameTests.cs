@@ -208,11 +208,13 @@ public class GameTests : SceneTest
     {
         StartGame("OverTimeButton");
         var enemy = Enemies[0];
+        Player.transform.localScale = Vector3.one * 3.05f;
         Touch(Player, enemy);
         Drop(enemy);
         Assert.False(enemy.isDead);
         Assert.True(enemy.GetComponent<Rigidbody>().isKinematic);
         Assert.Equal(1, Player.KillCountSum);
+        Assert.Equal(3f, Player.transform.localScale.x);
         Assert.Equal("Untagged", enemy.tag);
         Host.Run(5.1f);
         Assert.Equal("Player", enemy.tag);
@@ -307,6 +309,10 @@ public class GameTests : SceneTest
         scene.InGameUI.TimeCutDown = 0;
         Host.Step();
         Assert.True(Now(playerLeads ? StateManager.Success : StateManager.LosePlayer));
+        Host.Run(2.2f);
+        Assert.Equal("击杀", TextOf("ResultUI/ScoreLabel"));
+        Assert.Equal(playerLeads ? "9" : "4", TextOf("ResultUI/ForTop/OrderList/Order(Clone)/Exp"));
+        Assert.Equal(playerLeads ? "第1" : "第5", TextOf("ResultUI/Header/HeaderText"));
     }
 
     [Fact]
