@@ -115,6 +115,7 @@ namespace UnityEngine
         {
             var dt = Time.fixedDeltaTime;
             var colliders = ActiveColliders();
+            var grounds = colliders.Where(c => !c.isTrigger && c.attachedRigidbody == null).ToArray();
             foreach (var body in Scene.Components.OfType<Rigidbody>().Where(b => !b.destroyed && b.gameObject.activeInHierarchy).ToArray())
             {
                 if (body.movePosition.HasValue)
@@ -143,7 +144,7 @@ namespace UnityEngine
                 body.transform.position += body.velocity * dt;
                 foreach (var own in colliders.Where(c => !c.isTrigger && c.attachedRigidbody == body))
                 {
-                    foreach (var ground in colliders.Where(c => !c.isTrigger && c.attachedRigidbody == null))
+                    foreach (var ground in grounds)
                     {
                         Rest(body, own, ground);
                     }
