@@ -35,7 +35,13 @@ public class ScoreManager : SingletonMonoBehaviour<ScoreManager>
     {
         StateManager.CountDown.OnStart.Subscribe(_ => killPerOneGame.Value = 0);
         player.OnKillPlayer += _ => killPerOneGame.Value++;
-        player.OnDead += ConfirmPlayer;
+        player.OnDead += () =>
+        {
+            if (StateManager.Instance.NowStateIs(StateManager.Game))
+            {
+                ConfirmPlayer();
+            }
+        };
         foreach (var enemy in GameRuleController.Instance.ActiveEnemies)
         {
             enemy.OnDead += () => OnAddPlayerName?.Invoke(enemy);

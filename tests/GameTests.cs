@@ -204,6 +204,27 @@ public class GameTests : SceneTest
     }
 
     [Fact]
+    public void VsPlayerFallingAfterTheWinIsConfirmedOnce()
+    {
+        PlayerPrefs.SetInt("Life", 0);
+        StartGame("VSButton");
+        foreach (var enemy in Enemies)
+        {
+            Drop(enemy);
+        }
+
+        Assert.True(Now(StateManager.Success));
+        Player.transform.position = new Vector3(0, -5, -14);
+        Host.Run(2.5f);
+        Assert.True(Player.isDead);
+        Assert.True(Now(StateManager.Result));
+        Assert.Equal("第1", TextOf("ResultUI/Header/HeaderText"));
+        Assert.Equal("+3", TextOf("ResultUI/ExpText"));
+        var rows = GameObject.Find("UI").transform.Find("ResultUI/ForTop/OrderList");
+        Assert.Single(Enumerable.Range(0, rows.childCount), i => rows.GetChild(i).Find("Name").GetComponent<Text>().text == "You");
+    }
+
+    [Fact]
     public void OverTimeFallIsAlwaysRescuedAndCountsForTheLastHitter()
     {
         StartGame("OverTimeButton");
