@@ -143,11 +143,12 @@ public class BallHolderController : MonoBehaviour
                     }
                 }
             }
-            else if (!GameObject.Find("UI").transform.Find("ResultUI").gameObject.activeSelf ||
+            else if (!GameObject.Find("UI").transform.Find("ResultUI").gameObject.activeSelf &&
                      !GameObject.Find("UI").transform.Find("SuccessUI").gameObject.activeSelf)
             {
-                // Outside VS mode a fall never ends play. The holder is always lifted back, the
-                // last hitter's KillCountSum rises by one, and the ranking is re-sorted.
+                // Outside VS mode a fall never ends play. While neither result screen is shown, the
+                // holder is lifted back, the last hitter's KillCountSum rises by one, and the
+                // ranking is re-sorted.
                 if (time <= 0.2f)
                 {
                     time = 3;

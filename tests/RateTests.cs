@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using HyperCasual;
 using HyperCasual.Store.Rate;
 using UnityEngine;
@@ -46,7 +47,7 @@ public class RateTests : SceneTest
     [InlineData(1, 24 * 366, false)]
     public void ShowRateDialogByStateAndInterval(int state, int hoursAgo, bool shown)
     {
-        IOUtility.PlayerPrefs.SaveEncryptedObject("RateData", new StoredRate { State = state, changedStateDateTime = DateTime.Now.AddHours(-hoursAgo).ToString() });
+        IOUtility.PlayerPrefs.SaveEncryptedObject("RateData", new StoredRate { State = state, changedStateDateTime = DateTime.Now.AddHours(-hoursAgo).ToString(CultureInfo.InvariantCulture) });
 
         Assert.Equal(shown, Manager().ShowRateDialog());
         Assert.Equal(shown ? "Like our game?" : null, GameObject.Find("Title")?.GetComponent<Text>().text);
@@ -58,11 +59,15 @@ public class RateTests : SceneTest
         var manager = Manager();
         manager.Rate(3);
         manager.Rate(4);
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        manager.Set("appStoreId", 123).Rate(5);
+        Application.platform = RuntimePlatform.LinuxPlayer;
 
         Assert.Equal(new[]
         {
-            $"mailto:feedback@studio.example?subject={Application.productName}({Application.version}) Feedback&body=Please tell us what you didn't like: ",
+            $"mailto:feedback@studio.example?subject={Application.productName}%28{Application.version}%29%20Feedback&body=Please%20tell%20us%20what%20you%20didn%27t%20like%3A%20",
             $"market://details?id={Application.identifier}",
+            "itms-apps://itunes.apple.com/app/id123?action=write-review",
         }, Application.openedURLs);
         Assert.False(manager.ShowRateDialog());
     }

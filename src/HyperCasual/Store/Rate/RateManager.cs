@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace HyperCasual.Store.Rate
@@ -59,15 +60,15 @@ namespace HyperCasual.Store.Rate
             {
                 // A fresh record starts at DateTime.MinValue so the interval checks pass at once
                 // and the first request can show the dialog.
-                changedStateDateTime = DateTime.MinValue.ToString();
+                changedStateDateTime = DateTime.MinValue.ToString(CultureInfo.InvariantCulture);
             }
 
             public DateTime ChangedStateDateTime
             {
-                // Stored as a culture-formatted string, so parsing depends on the device culture
-                // matching the one that wrote it.
-                get { return DateTime.Parse(changedStateDateTime); }
-                set { changedStateDateTime = value.ToString(); }
+                // Stored in the invariant culture, so a change of device culture between sessions
+                // reads the same date.
+                get { return DateTime.Parse(changedStateDateTime, CultureInfo.InvariantCulture); }
+                set { changedStateDateTime = value.ToString(CultureInfo.InvariantCulture); }
             }
 
             public bool IsAfterFromRateAction(UnityTimeSpan interval)
@@ -143,13 +144,16 @@ namespace HyperCasual.Store.Rate
         public void OpenReviewPage()
         {
             var url = string.Format("market://details?id={0}", Application.identifier);
+            if (Application.platform == RuntimePlatform.IPhonePlayer)
+            {
+                url = string.Format("itms-apps://itunes.apple.com/app/id{0}?action=write-review", appStoreId);
+            }
             Application.OpenURL(url);
         }
         public void OpenMailer(string subject, string body)
         {
-            // Subject and body go into the URL unescaped, so spaces or '&' in them reach the mail
-            // client as written.
-            var url = string.Format("mailto:{0}?subject={1}&body={2}", emailAdress, subject, body);
+            // Subject and body are escaped, so spaces or '&' in them reach the mail client intact.
+            var url = string.Format("mailto:{0}?subject={1}&body={2}", emailAdress, Uri.EscapeDataString(subject), Uri.EscapeDataString(body));
             Application.OpenURL(url);
         }
         /// <summary>
