@@ -18,8 +18,8 @@ public class ComponentPool<T> : ObjectPool<T> where T : Component
 
     protected override T CreateInstance()
     {
-        var creature = Object.Instantiate(prefab);
-        creature.transform.SetParent(parentTransform);
-        return creature;
+        var instance = Object.Instantiate(prefab);
+        instance.transform.SetParent(parentTransform);
+        return instance;
     }
 }

@@ -20,7 +20,7 @@ public class RoulettePart : MonoBehaviour
         var minAngle = -reward.accumulationProb * 360;
         var maxAngle = -(reward.accumulationProb + reward.probability) * 360;
         // Half the slice span, negative, used to turn the labels partway into their slice.
-        var funcsAngle = (maxAngle - minAngle) / 2;
+        var halfSliceAngle = (maxAngle - minAngle) / 2;
         // A radial fill of the probability fraction draws the slice size; the rotation places
         // where it begins.
         Base.fillAmount = reward.probability;
@@ -37,8 +37,8 @@ public class RoulettePart : MonoBehaviour
         icon.color = reward.textColor;
 
         //set angle
-        message.transform.localRotation = Quaternion.Euler(0, 0, funcsAngle);
-        subText.transform.localRotation = Quaternion.Euler(0, 0, funcsAngle);
-        icon.transform.localRotation = Quaternion.Euler(0, 0, funcsAngle);
+        message.transform.localRotation = Quaternion.Euler(0, 0, halfSliceAngle);
+        subText.transform.localRotation = Quaternion.Euler(0, 0, halfSliceAngle);
+        icon.transform.localRotation = Quaternion.Euler(0, 0, halfSliceAngle);
     }
 }
