@@ -95,7 +95,7 @@ public class GameTests : SceneTest
     }
 
     [Fact]
-    public void PropGrowsTheHolderByATenthUpToThreeAndIsDestroyed()
+    public void PropGrowsTheHolderByTwoTenthsUpToThreeAndIsDestroyed()
     {
         var props = GameObject.FindGameObjectsWithTag("Prop");
         Player.transform.position = props[0].transform.position;
